@@ -13,7 +13,7 @@ public static class Host
 {
     public const float Frame = 1 / 30f;
     const string Usage = "commands: press NAME [N], click X Y, drag DX, wait SECONDS";
-    static readonly string[] items = { "Key", "Cup", "Book", "Clock", "Lamp", "Ball", "Hat", "Shoe" };
+    static readonly string[] items = { "Key", "Cup", "Book", "Watch", "Lamp", "Ball", "Hat", "Shoe" };
 
     public static void Main()
     {
@@ -78,6 +78,7 @@ public static class Host
             default:
                 return Usage;
         }
+        Engine.Frame(Frame);
         Engine.Frame(Frame);
         return Show();
     }
