@@ -20,6 +20,7 @@ namespace UnityEngine
         static string pending;
 
         public static List<GameObject> Active() => all.Where(g => g.active).ToList();
+        internal static IEnumerable<T> Live<T>() => Active().SelectMany(g => g.components).OfType<T>();
 
         public static GameObject Asset(GameObject g)
         {
@@ -32,7 +33,7 @@ namespace UnityEngine
             time += Time.deltaTime = deltaTime;
             inFrame = true;
             input?.Invoke();
-            var live = Active().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+            var live = Live<MonoBehaviour>().ToList();
             foreach (var b in live.Where(b => !b.started))
             {
                 b.started = true;
@@ -151,7 +152,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target) => ((GameObject)target).keep = true;
 
-        public static T FindObjectOfType<T>() => Engine.Active().SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+        public static T FindObjectOfType<T>() => Engine.Live<T>().FirstOrDefault();
     }
 
     public class GameObject : Object
@@ -306,7 +307,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static Collider2D[] OverlapPointAll(Vector2 point) => Engine.Active().SelectMany(g => g.components).OfType<Collider2D>()
+        public static Collider2D[] OverlapPointAll(Vector2 point) => Engine.Live<Collider2D>()
             .Where(c => Math.Abs(point.x - c.transform.position.x) <= c.size.x / 2 && Math.Abs(point.y - c.transform.position.y) <= c.size.y / 2).ToArray();
     }
 
