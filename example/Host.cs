@@ -44,8 +44,13 @@ public static class Host
         switch (word.FirstOrDefault())
         {
             case "press":
+                int n = 1;
+                if (word.Length < 2 || word.Length > 2 && !int.TryParse(word[2], out n))
+                {
+                    return Usage;
+                }
                 Button button = Engine.Active().Where(g => g.name == word[1]).Select(g => g.GetComponent<Button>())
-                    .Where(b => b != null).ElementAtOrDefault(word.Length > 2 ? int.Parse(word[2]) - 1 : 0);
+                    .Where(b => b != null).ElementAtOrDefault(n - 1);
                 if (button == null)
                 {
                     return "no button " + word[1];
@@ -53,24 +58,36 @@ public static class Host
                 Engine.Frame(Frame, button.onClick.Invoke);
                 break;
             case "click":
+                if (word.Length < 3 || !float.TryParse(word[1], out float x) || !float.TryParse(word[2], out float y))
+                {
+                    return Usage;
+                }
                 Engine.Frame(Frame, () =>
                 {
-                    Input.mousePosition = new Vector3(float.Parse(word[1]), float.Parse(word[2]));
+                    Input.mousePosition = new Vector3(x, y);
                     Input.down = true;
                 });
                 Engine.Frame(Frame, () => Input.up = true);
                 break;
             case "drag":
+                if (word.Length < 2 || !float.TryParse(word[1], out float dx))
+                {
+                    return Usage;
+                }
                 CanvasLevelManager list = CanvasLevelManager.instance;
                 Engine.Frame(Frame, () =>
                 {
                     list.startDrag();
-                    list.panel.anchoredPosition = new Vector2(list.panel.anchoredPosition.x + float.Parse(word[1]), 0);
+                    list.panel.anchoredPosition = new Vector2(list.panel.anchoredPosition.x + dx, 0);
                 });
                 list.endDrag();
                 break;
             case "wait":
-                for (float t = float.Parse(word[1]); t > 0; t -= Frame)
+                if (word.Length < 2 || !float.TryParse(word[1], out float t))
+                {
+                    return Usage;
+                }
+                for (; t > 0; t -= Frame)
                 {
                     Engine.Frame(Frame);
                 }

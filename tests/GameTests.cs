@@ -42,6 +42,7 @@ public class GameTests
         Assert.Equal(new[] { "GardenImage", "KitchenImage", "AtticImage" }, icons.Select(i => i.sprite.name));
         Assert.Equal(new[] { null, "GrayScale", "GrayScale" }, icons.Select(i => i.material?.name));
         Assert.Equal(2, All("Lock").Length);
+        Assert.All(new[] { "press", "press Level x", "click 1", "drag", "wait x" }, c => Assert.StartsWith("commands", Host.Run(c)));
     }
 
     [Fact]
