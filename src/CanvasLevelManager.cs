@@ -137,9 +137,9 @@ public class CanvasLevelManager : MonoBehaviour
         }
     }
 
-    public void refresList()
+    public void refreshList()
     {
-        UImanagerMainScreen.instace.SetVisibleFullVersionButton();
+        UImanagerMainScreen.instance.SetVisibleFullVersionButton();
         for (int i = 0; i < panel.transform.childCount; i++)
         {
             Level levelItem = levelsList.levelList[i];
@@ -202,7 +202,7 @@ public class CanvasLevelManager : MonoBehaviour
     void SceneClick(int index)
     {
         PlayerPrefs.SetInt(Globle.CURRENT_LEVEL, index);
-        UImanagerMainScreen.instace.isLevelSelectionDialog = true;
+        UImanagerMainScreen.instance.isLevelSelectionDialog = true;
         levelTypeSelectionPanel.SetActive(true);
     }
 
@@ -237,7 +237,7 @@ public class CanvasLevelManager : MonoBehaviour
 
     public void CloseClick()
     {
-        UImanagerMainScreen.instace.isLevelSelectionDialog = false;
+        UImanagerMainScreen.instance.isLevelSelectionDialog = false;
         levelTypeSelectionPanel.GetComponent<Animator>().SetTrigger("Close");
         Invoke("InActiveDialog", .3f);
     }

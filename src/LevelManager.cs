@@ -93,13 +93,13 @@ public class LevelManager : MonoBehaviour
         sceneItemList = finalItems;
         for (int i = 0; i < 5; i++)
         {
-            int randomeNumber = Random.Range(0, sceneItemList.Count);
+            int randomNumber = Random.Range(0, sceneItemList.Count);
             FindItemScript script = findItemContainer.GetChild(i).gameObject.GetComponent<FindItemScript>();
-            SceneItem item = sceneItemList[randomeNumber];
+            SceneItem item = sceneItemList[randomNumber];
 
             replaceImage(script, item);
 
-            sceneItemList.RemoveAt(randomeNumber);
+            sceneItemList.RemoveAt(randomNumber);
         }
         if (AudioListener.pause)
         {
@@ -244,12 +244,12 @@ public class LevelManager : MonoBehaviour
 
         if (!isEmpty)
         {
-            int randomeNumber = Random.Range(0, sceneItemList.Count);
-            SceneItem item = sceneItemList[randomeNumber];
+            int randomNumber = Random.Range(0, sceneItemList.Count);
+            SceneItem item = sceneItemList[randomNumber];
 
             replaceImage(script, item);
 
-            sceneItemList.RemoveAt(randomeNumber);
+            sceneItemList.RemoveAt(randomNumber);
         }
         else
         {
@@ -309,7 +309,7 @@ public class LevelManager : MonoBehaviour
         script.itemName = item.name;
     }
 
-    public void itemChnage(string itemname)
+    public void itemChange(string itemname)
     {
         FindItemScript[] itemScriptArray = findItemContainer.GetComponentsInChildren<FindItemScript>();
 

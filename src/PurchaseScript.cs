@@ -17,7 +17,7 @@ public class PurchaseScript : MonoBehaviour
             if (paid)
             {
                 PlayerPrefs.SetInt(productId, 1);
-                CanvasLevelManager.instance.refresList();
+                CanvasLevelManager.instance.refreshList();
             }
             else
             {

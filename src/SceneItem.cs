@@ -20,7 +20,7 @@ public class SceneItem : MonoBehaviour
             transform.position = Vector3.MoveTowards(transform.position, pos, Time.deltaTime * speed);
             yield return null;
         }
-        FindObjectOfType<LevelManager>().itemChnage(name);
+        FindObjectOfType<LevelManager>().itemChange(name);
         gameObject.SetActive(false);
     }
 }

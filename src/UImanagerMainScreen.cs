@@ -3,14 +3,14 @@ using UnityEngine.UI;
 
 public class UImanagerMainScreen : MonoBehaviour
 {
-    public static UImanagerMainScreen instace;
+    public static UImanagerMainScreen instance;
     public bool isLevelSelectionDialog;
     public GameObject fullVersionButton;
     public ScorePanel scorePanel;
 
     void Awake()
     {
-        instace = this;
+        instance = this;
         SetVisibleFullVersionButton();
         if (PlayerPrefs.GetString(Globle.DISPLAY_SCREEN) == "Score")
         {
