@@ -229,12 +229,12 @@ public class LevelManager : MonoBehaviour
         }
     }
 
-    IEnumerator finded(GameObject itemName, Vector3 pos)
+    IEnumerator finded(GameObject itemObject, Vector3 pos)
     {
         audioSource.clip = clipFind;
         audioSource.Play();
         yield return new WaitForSeconds(1f);
-        itemName.SendMessage("finded", pos);
+        itemObject.SendMessage("finded", pos);
     }
     IEnumerator displayNextItem(FindItemScript script, bool isEmpty)
     {
@@ -344,11 +344,11 @@ public class LevelManager : MonoBehaviour
             {
                 if (fScript.itemName != "null")
                 {
-                    GameObject gameObject = GameObject.Find(fScript.itemName);
-                    Animator anim = gameObject.GetComponent<Animator>();
+                    GameObject itemObject = GameObject.Find(fScript.itemName);
+                    Animator anim = itemObject.GetComponent<Animator>();
                     anim.SetTrigger("Hint");
                     newPosition = Vector3.zero;
-                    newPosition -= gameObject.transform.localPosition * scrollRect.transform.localScale.x;
+                    newPosition -= itemObject.transform.localPosition * scrollRect.transform.localScale.x;
 
                     Vector3 halfPanelsize = (Vector3)scrollRect.GetComponent<RectTransform>().sizeDelta / 2f;
 
