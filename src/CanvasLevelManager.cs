@@ -35,8 +35,7 @@ public class CanvasLevelManager : MonoBehaviour
     void Start()
     {
         publishLevelList();
-        int bttnLength = bttn.Count;
-        distance = new float[bttnLength];
+        distance = new float[bttn.Count];
         bttnDistance = (int)Mathf.Abs(bttn[1].GetComponent<RectTransform>().anchoredPosition.x - bttn[0].GetComponent<RectTransform>().anchoredPosition.x);
     }
 
@@ -66,9 +65,7 @@ public class CanvasLevelManager : MonoBehaviour
     void LerpToBttn(int position)
     {
         float newX = Mathf.Lerp(panel.anchoredPosition.x, position, Time.deltaTime * 5f);
-        Vector2 newPosition = new Vector2(newX, panel.anchoredPosition.y);
-
-        panel.anchoredPosition = newPosition;
+        panel.anchoredPosition = new Vector2(newX, panel.anchoredPosition.y);
     }
 
     void publishLevelList()
@@ -82,8 +79,7 @@ public class CanvasLevelManager : MonoBehaviour
             GameObject GO = Instantiate(scene);
             Scene script = GO.GetComponent<Scene>();
 
-            Image image = script.icon.GetComponent<Image>();
-            image.sprite = Resources.Load<Sprite>("LevelImages/" + levelItem.ImageName);
+            script.icon.sprite = Resources.Load<Sprite>("LevelImages/" + levelItem.ImageName);
 
             int index = i;
 

@@ -175,7 +175,7 @@ public class LevelManager : MonoBehaviour
     {
         for (int i = 0; i < 5; i++)
         {
-            GameObject GO = Instantiate(findItem) as GameObject;
+            GameObject GO = Instantiate(findItem);
             GO.transform.SetParent(findItemContainer);
             GO.transform.localScale = Vector3.one;
         }
@@ -186,7 +186,7 @@ public class LevelManager : MonoBehaviour
         if (timer >= timeLimit)
             return;
         timer += 5f;
-        GameObject GO = (GameObject)Instantiate(PenaltyTextPrefab, Camera.main.ScreenToWorldPoint(mousePosition), Quaternion.identity);
+        GameObject GO = Instantiate(PenaltyTextPrefab, Camera.main.ScreenToWorldPoint(mousePosition), Quaternion.identity);
         GO.transform.SetParent(UiCanvase);
         Vector3 position = GO.transform.position;
         position.z = 0.0f;
@@ -269,7 +269,7 @@ public class LevelManager : MonoBehaviour
     {
         float padding = -40;
         displayItemCount++;
-        script.icon.GetComponent<Image>().sprite = item.image;
+        script.icon.sprite = item.image;
         script.icon.SetNativeSize();
         script.icon.material = grayScale;
 
@@ -352,7 +352,7 @@ public class LevelManager : MonoBehaviour
 
                     Vector3 halfPanelsize = (Vector3)scrollRect.GetComponent<RectTransform>().sizeDelta / 2f;
 
-                    float ratio = (float)Screen.height / (float)Screen.width;
+                    float ratio = (float)Screen.height / Screen.width;
 
                     //4:3 or 16:9
                     if (ratio > 0.65)

@@ -137,10 +137,10 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Copy(original);
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            var copy = (GameObject)Instantiate(original);
-            copy.transform.position = position;
+            var copy = Instantiate(original);
+            (copy as GameObject).transform.position = position;
             return copy;
         }
 
